@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Windows.Data;
 using PelveDor.NextStation.Data;
+using PelveDor.NextStation.Utilities;
 
 namespace PelveDor.NextStation.Converter
 {

@@ -119,8 +119,8 @@ namespace PelveDor.NextStation.Data {
 
         /// <summary>
         /// At a junction the colour before the station comes from the branch the train arrives on.
-        /// Going down, that is the active downstream branch; going up, it is the active upstream
-        /// branch.
+        /// Going Opposite, that is the active downstream branch; going Forward, it is the active
+        /// upstream branch.
         /// </summary>
         [XmlIgnore]
         public byte LineColorIndexAtBeforeStation {
@@ -131,7 +131,7 @@ namespace PelveDor.NextStation.Data {
                     if (this.IsOrigin) {
                         return this.LineColorIndexAtAfterStation;
                     } else {
-                        if (this.Direction == Direction.Down) {
+                        if (this.Direction == Direction.Opposite) {
                             return this.DownstreamBranches.ActiveBranch.LineColorIndex;
                         } else {
                             return this.UpstreamBranches.ActiveBranch.LineColorIndex;
@@ -155,7 +155,7 @@ namespace PelveDor.NextStation.Data {
                     if (this.IsTerminal) {
                         return this.LineColorIndexAtBeforeStation;
                     } else {
-                        if (this.Direction == Direction.Down) {
+                        if (this.Direction == Direction.Opposite) {
                             return this.UpstreamBranches.ActiveBranch.LineColorIndex;
                         } else {
                             return this.DownstreamBranches.ActiveBranch.LineColorIndex;

@@ -303,10 +303,10 @@ namespace PelveDor.NextStation.Model
                 // jointのブランチ更新
                 if (lastStation.IsJunction)
                 {
-                    // Going upstream, the train leaves a junction on its downstream side and
-                    // enters the next junction on its upstream side. Downstream mirrors this. Each
-                    // junction records which branch the route uses on that side.
-                    if (Route.Direction == Direction.Upstream)
+                    // Going forward (station list order), the train leaves a junction on its
+                    // downstream side and enters the next junction on its upstream side. Opposite
+                    // mirrors this. Each junction records which branch the route uses on that side.
+                    if (Route.Direction == Direction.Forward)
                     {
                         lastStation.DownstreamBranches.SetActiveBranch(nextStation.StationInfo.BranchDefinitionRef);
                     }
@@ -317,7 +317,7 @@ namespace PelveDor.NextStation.Model
                 }
                 if (nextStation.IsJunction)
                 {
-                    if (Route.Direction == Direction.Upstream)
+                    if (Route.Direction == Direction.Forward)
                     {
                         nextStation.UpstreamBranches.SetActiveBranch(lastStation.StationInfo.BranchDefinitionRef);
                     }
@@ -958,7 +958,7 @@ namespace PelveDor.NextStation.Model
 
             if (TrainInfo.Cars.Count > 0)
             {
-                // Train reverses the car order for downstream, so head and tail are flagged
+                // Train reverses the car order for Opposite, so head and tail are flagged
                 // according to the current direction.
                 Train.First().IsTrainHead = true;
                 Train.Last().IsTrainTail = true;
@@ -1064,11 +1064,11 @@ namespace PelveDor.NextStation.Model
                             if (ExecutionFinished != null) ExecutionFinished(this, new EventArgs());
                             break;
                         default:
-                        // For Stop and Release, CanExecute stays true and IsFinished stays set.
+                        // For Nothing and Next, CanExecute stays true and IsFinished stays set.
                         // Later ticks call NextRoutine again, which sets IsFinished again at the
                         // terminal.
-                        case AfterTerminationAction.Stop:
-                        case AfterTerminationAction.Release:
+                        case AfterTerminationAction.Nothing:
+                        case AfterTerminationAction.Next:
                             break;
                     }
                 }
@@ -1229,9 +1229,9 @@ namespace PelveDor.NextStation.Model
         {
             get
             {
-                if(Route.Direction == Direction.Upstream)
+                if(Route.Direction == Direction.Forward)
                 {
-                    // Upstream reads Data.TrainInfo while downstream reads TrainInfo, which is
+                    // Forward reads Data.TrainInfo while Opposite reads TrainInfo, which is
                     // Data.DeviceSetting.TrainInfoDefinition. The two sources are used as they
                     // stand.
                     return Data.TrainInfo.Cars;

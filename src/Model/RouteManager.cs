@@ -99,7 +99,7 @@ namespace PelveDor.NextStation.Model
 								var r = (ExecutionData)xmlSerializer.Deserialize(reader);
 								// The source path is recorded so SaveRoute writes back to the same
 								// file.
-								r.FileInfo.RouteFile = file;
+								r.FileInfo.TrainSettingFile = file;
 								// データベースに追加
 								Routes.Add(r);
 							}
@@ -130,7 +130,7 @@ namespace PelveDor.NextStation.Model
 						{
 							// ファイルから読み込み
 							var r = (ExecutionData)xmlSerializer.Deserialize(reader);
-							r.FileInfo.RouteFile = path;
+							r.FileInfo.TrainSettingFile = path;
 							return r;
 						}
 						catch   // failed to load
@@ -151,7 +151,7 @@ namespace PelveDor.NextStation.Model
 			{
 				// The existing file is overwritten and written as UTF-8 without a BOM, to match
 				// how it is read.
-				using (var writer = new StreamWriter(data.FileInfo.RouteFile, false, new UTF8Encoding(false)))
+				using (var writer = new StreamWriter(data.FileInfo.TrainSettingFile, false, new UTF8Encoding(false)))
 				{
 					xmlSerializer.Serialize(writer, data);
 				}

@@ -6,23 +6,24 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using PelveDor.NextStation.Data;
+using PelveDor.NextStation.Properties;
 using PelveDor.NextStation.ViewModel;
 
 namespace PelveDor.NextStation
 {
     /// <summary>
-    /// RouteEditor.xaml の相互作用ロジック
+    /// TrainSettingEditor.xaml の相互作用ロジック
     /// </summary>
-    public partial class RouteEditor : Window
+    public partial class TrainSettingEditor : Window
     {
         /// <summary>
         /// ViewModel を取得または設定します。
         /// </summary>
-        public RouteEditorViewModel ViewModel
+        public TrainSettingEditorViewModel ViewModel
         {
-            // Returns null when the DataContext is not a RouteEditorViewModel, and the handlers
+            // Returns null when the DataContext is not a TrainSettingEditorViewModel, and the handlers
             // below assume it is set.
-            get { return DataContext as RouteEditorViewModel; }
+            get { return DataContext as TrainSettingEditorViewModel; }
             internal set { DataContext = value; }
         }
 
@@ -38,7 +39,7 @@ namespace PelveDor.NextStation
             private set;
         }
 
-        static RouteEditor()
+        static TrainSettingEditor()
         {
             SideEnumDictionary = new Dictionary<Side, string>()
             {
@@ -48,12 +49,12 @@ namespace PelveDor.NextStation
 
             DirectionEnumDictionary = new Dictionary<Direction, string>()
             {
-                {Direction.Normal, "順方向"},
-                {Direction.Rev, "逆方向"}
+                {Direction.Forward, "順方向"},
+                {Direction.Opposite, "逆方向"}
             };
         }
 
-        public RouteEditor()
+        public TrainSettingEditor()
         {
             InitializeComponent();
         }
@@ -61,8 +62,8 @@ namespace PelveDor.NextStation
         private void OpenFileDialog_Click(object sender, RoutedEventArgs e)
         {
             var fileDialog = new OpenFileDialog();
-            fileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + "DisplayDeviceSetting";
-            fileDialog.FileName = File.Exists(ViewModel.FileInfo.DisplayDeviceSettingFile) ? Path.GetFileName(ViewModel.FileInfo.DisplayDeviceSettingFile) : string.Empty;
+            fileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + Settings.Default.DeviceSettingsDirectory;
+            fileDialog.FileName = File.Exists(ViewModel.FileInfo.DeviceSettingFile) ? Path.GetFileName(ViewModel.FileInfo.DeviceSettingFile) : string.Empty;
             fileDialog.Filter = "XML ファイル(.xml)|*.xml|すべてのファイル(*.*)|*.*";
             if (fileDialog.ShowDialog() == true)
             {
@@ -72,7 +73,7 @@ namespace PelveDor.NextStation
                 Uri target = new Uri(fileDialog.FileName, UriKind.Absolute);
                 // The path is stored relative to the application folder, with separators turned
                 // back into backslashes.
-                ViewModel.FileInfo.DisplayDeviceSettingFile = myCurrentDir.MakeRelativeUri(target).ToString().Replace('/', '\\');
+                ViewModel.FileInfo.DeviceSettingFile = myCurrentDir.MakeRelativeUri(target).ToString().Replace('/', '\\');
             }
         }
 
@@ -80,15 +81,15 @@ namespace PelveDor.NextStation
         {
             var fileDialog = new SaveFileDialog();
             fileDialog.Title = "ファイル名を指定して保存";
-            fileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + "Routes";
-            fileDialog.FileName = File.Exists(ViewModel.FileInfo.RouteFile) ? Path.GetFileName(ViewModel.FileInfo.RouteFile) : string.Empty;
+            fileDialog.InitialDirectory = AppDomain.CurrentDomain.BaseDirectory + Settings.Default.TrainSettingsDirectory;
+            fileDialog.FileName = File.Exists(ViewModel.FileInfo.TrainSettingFile) ? Path.GetFileName(ViewModel.FileInfo.TrainSettingFile) : string.Empty;
             fileDialog.Filter = "XML ファイル(.xml)|*.xml|すべてのファイル(*.*)|*.*";
             if (fileDialog.ShowDialog() == true)
             {
                 Uri myCurrentDir = new Uri(AppDomain.CurrentDomain.BaseDirectory, UriKind.Absolute);
                 Uri target = new Uri(fileDialog.FileName, UriKind.Absolute);
-                // RouteFile must be set before SaveFile so the save goes to the chosen path.
-                ViewModel.FileInfo.RouteFile = myCurrentDir.MakeRelativeUri(target).ToString().Replace('/', '\\');
+                // TrainSettingFile must be set before SaveFile so the save goes to the chosen path.
+                ViewModel.FileInfo.TrainSettingFile = myCurrentDir.MakeRelativeUri(target).ToString().Replace('/', '\\');
                 ViewModel.SaveFile();
                 DialogResult = true;
             }
@@ -98,7 +99,7 @@ namespace PelveDor.NextStation
         {
             // An existing route file is overwritten in place; a new or missing one goes through
             // Save As.
-            if (File.Exists(ViewModel.FileInfo.RouteFile))
+            if (File.Exists(ViewModel.FileInfo.TrainSettingFile))
             {
                 ViewModel.SaveFile();
                 // Setting DialogResult closes the window and only works when it was opened with
@@ -118,8 +119,8 @@ namespace PelveDor.NextStation
         private void CollectionViewSource_Filter(object sender, FilterEventArgs e)
         {
             // This filter is shared by four lists and hides entries marked "NoChange"; every item
-            // must be a MultiLanguageText.
-            e.Accepted = (e.Item as MultiLanguageText).MetaData as string != "NoChange";
+            // must be a TrainInfoSetting.
+            e.Accepted = (e.Item as TrainInfoSetting).MetaData as string != "NoChange";
         }
     }
 }
