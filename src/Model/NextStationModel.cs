@@ -1004,6 +1004,12 @@ namespace PelveDor.NextStation.Model
 
                 // データを代入
                 SetCurrentStationInfo(origin);
+                if (!origin.IsTerminal)
+                {
+                    // MoveToPrevStation で始発駅に戻ったときと同じく、次の停車駅を表示する
+                    StationInfo.StationStateOfNext = Route.Next.Stop ? StationState.Stop : StationState.Pass;
+                    StationInfo.NextStop = LineInfo[Route.NextStop.Ref];
+                }
                 // UpdateTrainInfo must come before UpdateRoutine here, and moveToNext true pushes
                 // the origin routine onto the cache, giving the stack the bottom entry that
                 // backward moves peek at.
