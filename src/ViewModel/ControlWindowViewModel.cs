@@ -139,6 +139,7 @@ namespace PelveDor.NextStation.ViewModel {
 
 				this.ModelDictionary.Add(window.ViewModel, window.ViewModel.Model);
 				this.WindowDictionary.Add(window.ViewModel, window);
+				this.SelectedWindow = window;
 				window.Closed += this.MainWindow_Closed;
 				// A finished run closes the window, and the Closed handler then does the cleanup.
 				window.ViewModel.ExecutionFinished += this.ViewModel_ExecutionFinished;
@@ -198,7 +199,9 @@ namespace PelveDor.NextStation.ViewModel {
 		}
 
 		internal void ChangeVisibility() {
-			if (this.SelectedWindow != null) {
+			// The window toggled is the one made for the selected display; once closed, it has none.
+			if (this.selectedViewModel != null && this.WindowDictionary.ContainsKey(this.selectedViewModel)) {
+				this.SelectedWindow = this.WindowDictionary[this.selectedViewModel];
 				if (this.selectedWindow.Visibility == Visibility.Visible) {
 					this.selectedWindow.Hide();
 				} else {
@@ -220,6 +223,7 @@ namespace PelveDor.NextStation.ViewModel {
 		}
 
 		private void MainWindow_Closed(object sender, EventArgs e) {
+			this.MainWindows.Remove(sender as MainWindow);
 			this.RemoveWindow((sender as MainWindow).ViewModel);
 		}
 
@@ -309,7 +313,10 @@ namespace PelveDor.NextStation.ViewModel {
 				return this.viewModel != null && this.viewModel.selectedModel != null;
 			}
 
-			public event EventHandler CanExecuteChanged;
+			public event EventHandler CanExecuteChanged {
+				add { CommandManager.RequerySuggested += value; }
+				remove { CommandManager.RequerySuggested -= value; }
+			}
 
 			/// <summary>
 			/// The condition is checked again because Execute can be called without CanExecute.
@@ -331,7 +338,10 @@ namespace PelveDor.NextStation.ViewModel {
 				return this.viewModel != null && this.viewModel.selectedViewModel != null;
 			}
 
-			public event EventHandler CanExecuteChanged;
+			public event EventHandler CanExecuteChanged {
+				add { CommandManager.RequerySuggested += value; }
+				remove { CommandManager.RequerySuggested -= value; }
+			}
 
 			public void Execute(object parameter) {
 				if (this.viewModel != null && this.viewModel.selectedViewModel != null) {
@@ -354,7 +364,10 @@ namespace PelveDor.NextStation.ViewModel {
 				return this.viewModel != null && this.viewModel.ViewModels.Contains(this.viewModel.selectedViewModel);
 			}
 
-			public event EventHandler CanExecuteChanged;
+			public event EventHandler CanExecuteChanged {
+				add { CommandManager.RequerySuggested += value; }
+				remove { CommandManager.RequerySuggested -= value; }
+			}
 
 			/// <summary>
 			/// A window that was created is closed, and its Closed handler does the removal; a view
