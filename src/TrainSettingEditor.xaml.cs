@@ -24,7 +24,15 @@ namespace PelveDor.NextStation
             // Returns null when the DataContext is not a TrainSettingEditorViewModel, and the handlers
             // below assume it is set.
             get { return DataContext as TrainSettingEditorViewModel; }
-            internal set { DataContext = value; }
+            internal set
+            {
+                DataContext = value;
+                // The CollectionViewSources live in Resources, outside the element tree, so their
+                // Source is handed over here rather than through a binding.
+                ((CollectionViewSource)Resources["TrainNames"]).Source = value?.TrainNamesSelection;
+                ((CollectionViewSource)Resources["ServiceInfos"]).Source = value?.ServiceInfosSelection;
+                ((CollectionViewSource)Resources["Destinations"]).Source = value?.DestinationsSelection;
+            }
         }
 
         public static Dictionary<Side, String> SideEnumDictionary
@@ -75,6 +83,14 @@ namespace PelveDor.NextStation
                 // back into backslashes.
                 ViewModel.FileInfo.DeviceSettingFile = myCurrentDir.MakeRelativeUri(target).ToString().Replace('/', '\\');
             }
+        }
+
+        private void UpdateFileInfo_Click(object sender, RoutedEventArgs e)
+        {
+            // Click runs before the button's command. Rebuilding the selection lists clears the
+            // ref combo boxes, which would write -2 into the selected station's refs, so the
+            // station is unselected first.
+            Route.SelectedIndex = -1;
         }
 
         private void SaveAs()
