@@ -453,8 +453,7 @@ namespace PelveDor.NextStation.ViewModel
             public override bool CanExecute(object parameter)
             {
                 int stationIndex = owner.SelectedIndex.StationList;
-                return owner.Line != null && stationIndex >= 0 && stationIndex < owner.Line.Stations.Count
-                    && owner.SelectedIndex.Route >= 0 && owner.SelectedIndex.Route <= owner.Route.Stations.Count;
+                return owner.Line != null && stationIndex >= 0 && stationIndex < owner.Line.Stations.Count;
             }
 
             public override void Execute(object parameter)
