@@ -18,7 +18,7 @@ namespace PelveDor.NextStation.Controls
         private static Dictionary<string, Drawing> SvgDrawingDictionary = new Dictionary<string, System.Windows.Media.Drawing>();
 
         public static readonly DependencyProperty SourceProperty
-            = DependencyProperty.Register("Source", typeof(string), typeof(SvgPresenter), new PropertyMetadata(string.Empty));
+            = DependencyProperty.Register("Source", typeof(string), typeof(SvgPresenter), new PropertyMetadata(string.Empty, OnSourceChanged));
 
 
         static SvgPresenter()
@@ -51,7 +51,9 @@ namespace PelveDor.NextStation.Controls
 
         private static void OnSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            (d as SvgPresenter).ChangeSource();
+            var presenter = d as SvgPresenter;
+            // テンプレートの適用前は ImageHost がまだないので、OnApplyTemplate が反映する。
+            if (presenter.ImageHost != null) presenter.ChangeSource();
         }
 
         private System.Windows.Controls.Image ImageHost { get; set; }

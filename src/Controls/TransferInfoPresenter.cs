@@ -9,7 +9,7 @@ namespace PelveDor.NextStation.Controls
         /// <summary>
         /// Default is null, so the presenter shows nothing until a root is assigned.
         /// </summary>
-        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(TransferDisplayRoot), typeof(TransferInfoPresenter), new PropertyMetadata(null));
+        public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(TransferDisplayRoot), typeof(TransferInfoPresenter), new PropertyMetadata(null, SourcePropertyChanged));
 
 
         static TransferInfoPresenter()
