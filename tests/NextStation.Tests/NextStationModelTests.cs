@@ -91,6 +91,34 @@ namespace PelveDor.NextStation.Tests
         }
 
         [Fact]
+        public void APhaseWithoutDurationIsSkippedUnlessDurationsAreIgnored()
+        {
+            var route = TestData.CreateRoute();
+            route.Stations[2].Arriving.Duration = 0;
+            var model = TestData.CreateModel(route);
+
+            var screens = Forward(model, 4);
+            Assert.Equal("Stopping 駅2 次:駅3(Stop) @2", screens[4]);
+            model.PrevRoutine();
+            Assert.Equal("Running 駅2 次:駅3(Stop) @2", Screen(model));
+
+            model.IgnoreRoutineDuration = true;
+            model.NextRoutine();
+            Assert.Equal("Arriving 駅2 次:駅3(Stop) @2", Screen(model));
+        }
+
+        [Fact]
+        public void InitializeRefusesAStationReferenceOutsideTheLine()
+        {
+            var route = TestData.CreateRoute();
+            route.Stations.Add(TestData.Station(5));
+            var model = new NextStationModel(TestData.CreateData(route));
+
+            var error = Assert.Throws<Exception>(() => model.Initialize());
+            Assert.Contains("5未満", error.Message);
+        }
+
+        [Fact]
         public void TrainInfoIsCarriedOverAndDroppedThroughTheCache()
         {
             var route = TestData.CreateRoute();
