@@ -89,11 +89,11 @@ namespace PelveDor.NextStation.Data
 
         /// <summary>次の停車駅のすぐ次の駅を取得します。</summary>
         [XmlIgnore]
-        public RouteElement AfterNextStop => StationsAhead.Skip(IndexOfNextStop() + 1).FirstOrDefault();
+        public RouteElement AfterNextStop => StationsAfterNextStop.FirstOrDefault();
 
         /// <summary>次の停車駅の次の停車駅を取得します。</summary>
         [XmlIgnore]
-        public RouteElement StopAfterNextStop => StationsAhead.Skip(IndexOfNextStop() + 1).FirstOrDefault(e => e.Stop);
+        public RouteElement StopAfterNextStop => StationsAfterNextStop.FirstOrDefault(e => e.Stop);
 
         [XmlIgnore]
         public bool AtOrigin => CurrentPos == 0 && CurrentLoopCount == 0;
@@ -252,11 +252,15 @@ namespace PelveDor.NextStation.Data
         }
 
         /// <summary>
-        /// 現在の駅から次の停車駅までの駅数を取得します。
+        /// 次の停車駅より先の駅を走行順に取得します。
         /// </summary>
-        private int IndexOfNextStop()
+        private IEnumerable<RouteElement> StationsAfterNextStop
         {
-            return StationsAhead.FindIndex(1, e => e.Stop);
+            get
+            {
+                var ahead = StationsAhead;
+                return ahead.Skip(ahead.FindIndex(1, e => e.Stop) + 1);
+            }
         }
 
         /// <summary>
