@@ -132,7 +132,8 @@ namespace PelveDor.NextStation.Controls.Internal
 			typeof(Glyphs),
 			new FrameworkPropertyMetadata(
 				PenLineJoin.Round,
-				FrameworkPropertyMetadataOptions.AffectsRender));
+				FrameworkPropertyMetadataOptions.AffectsRender,
+				OnStrokePropertiesChanged));
 
 		public static readonly DependencyProperty OutlineMiterLimitProperty = DependencyProperty.Register(
 			nameof(OutlineMiterLimit),
@@ -140,7 +141,8 @@ namespace PelveDor.NextStation.Controls.Internal
 			typeof(Glyphs),
 			new FrameworkPropertyMetadata(
 				0.0,
-				FrameworkPropertyMetadataOptions.AffectsRender));
+				FrameworkPropertyMetadataOptions.AffectsRender,
+				OnStrokePropertiesChanged));
 
 		static Glyphs()
 		{
@@ -338,9 +340,8 @@ namespace PelveDor.NextStation.Controls.Internal
 		/// <inheritdoc />
 		protected override Size MeasureOverride(Size constraint)
 		{
-			// indices stays null until a font has been resolved, so measuring before then
-			// dereferences null here.
-			if (this.indices.Count > 0)
+			// indices stays null until a font has been resolved; until then nothing is measured.
+			if (this.indices != null && this.indices.Count > 0)
 			{
 				// The first run only measures the alignment box; its negative Y is the ascent
 				// above the baseline.
@@ -553,8 +554,8 @@ namespace PelveDor.NextStation.Controls.Internal
 		private static void OnStrokePropertiesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			var s = d as Glyphs;
-			// The pen is rebuilt only when Stroke or StrokeThickness change; OutlineJoin and
-			// OutlineMiterLimit have no callback, so they apply only on the next stroke change.
+			// The pen is rebuilt whenever Stroke, StrokeThickness, OutlineJoin or OutlineMiterLimit
+			// change.
 			s.geometryPen = new Pen(s.Stroke, s.StrokeThickness);
 			s.geometryPen.LineJoin = s.OutlineJoin;
 			// MiterLimit is copied only for miter joins, because the other join types ignore it.
