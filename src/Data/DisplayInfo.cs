@@ -40,17 +40,18 @@ namespace PelveDor.NextStation.Data {
 
         /// <summary>
         /// IsJapanese has no field of its own, so its change is detected by comparing the old and
-        /// new language before the field is overwritten. Switching between Kanji and Hiragana does
-        /// not raise it.
+        /// new language before the field is overwritten, and raised after it. Switching between
+        /// Kanji and Hiragana does not raise it.
         /// </summary>
         public Language Language {
             get { return this.language; }
             internal set {
                 if (this.language != value) {
-                    if (this.IsJapanese != (value == Language.Kanji | value == Language.Hiragana)) {
+                    var isJapaneseChanged = this.IsJapanese != (value == Language.Kanji | value == Language.Hiragana);
+                    this.language = value;
+                    if (isJapaneseChanged) {
                         this.OnPropertyChanged("IsJapanese");
                     }
-                    this.language = value;
                     this.OnPropertyChanged("Language");
                 }
             }

@@ -55,7 +55,7 @@ namespace PelveDor.NextStation.Data
         internal bool IsOutOfRoute => RouteInfo == null;
 
         /// <summary>Platformエレメントへの参照</summary>
-        internal PlatformInfo ActivePlatform => (IsOutOfRoute || RouteInfo.PlatformRef >= Platforms.Count) ? null : Platforms[RouteInfo.PlatformRef];
+        internal PlatformInfo ActivePlatform => (IsOutOfRoute || Platforms == null || RouteInfo.PlatformRef >= Platforms.Count) ? null : Platforms[RouteInfo.PlatformRef];
 
         /// <summary>
         /// Null when off route, when no definitions were applied, or when TransferRef is past the

@@ -184,9 +184,6 @@ namespace PelveDor.NextStation.Model
 
                     // 表示情報の更新
                     OptionalAreaLeft.Mode = OptionalAreaRoutine.Left.Current.Mode;
-                    // Page is copied only when a step changes. UpdateRoutine sets Mode and
-                    // Language but not Page, so after a routine switch Page keeps the value from
-                    // the previous step until the first step change.
                     OptionalAreaLeft.Page = OptionalAreaRoutine.Left.Current.Page;
                     OptionalAreaLeft.Language = OptionalAreaRoutine.Left.Current.Language;
                 }
@@ -528,6 +525,8 @@ namespace PelveDor.NextStation.Model
                 OptionalAreaRight.Language = OptionalAreaRoutine.Right.Current.Language;
                 OptionalAreaLeft.Mode = OptionalAreaRoutine.Left.Current.Mode;
                 OptionalAreaRight.Mode = OptionalAreaRoutine.Right.Current.Mode;
+                OptionalAreaLeft.Page = OptionalAreaRoutine.Left.Current.Page;
+                OptionalAreaRight.Page = OptionalAreaRoutine.Right.Current.Page;
 
                 // 時間管理の値をリセット
                 RoutineDuration = nextRoutine.Duration;
@@ -567,7 +566,7 @@ namespace PelveDor.NextStation.Model
                 if (CurrentRoutineInfo.HasValueChange) Route.TrainInfoCache.Pop();
 
                 // 前回の表示定義情報を適用
-                routine.ApplyTrainInfo(Route.TrainInfoCache.Peek());
+                if (Route.TrainInfoCache.Count > 0) routine.ApplyTrainInfo(Route.TrainInfoCache.Peek());
             }
 
             // 現在の表示定義を保持
@@ -1011,8 +1010,8 @@ namespace PelveDor.NextStation.Model
                     StationInfo.NextStop = LineInfo[Route.NextStop.Ref];
                 }
                 // UpdateTrainInfo must come before UpdateRoutine here, and moveToNext true pushes
-                // the origin routine onto the cache, giving the stack the bottom entry that
-                // backward moves peek at.
+                // the origin routine onto the cache when it sets train info, giving the stack the
+                // bottom entry that backward moves peek at.
                 UpdateTrainInfo(routine, true);
                 UpdateRoutine(routine, false);
 
@@ -1237,9 +1236,8 @@ namespace PelveDor.NextStation.Model
             {
                 if(Route.Direction == Direction.Forward)
                 {
-                    // Forward reads Data.TrainInfo while Opposite reads TrainInfo, which is
-                    // Data.DeviceSetting.TrainInfoDefinition. The two sources are used as they
-                    // stand.
+                    // Data.TrainInfo and TrainInfo are the same object,
+                    // Data.DeviceSetting.TrainInfoDefinition.
                     return Data.TrainInfo.Cars;
                 }
                 else

@@ -153,6 +153,19 @@ namespace PelveDor.NextStation.Tests
             model.Reset();
             Assert.Equal("各駅停車/駅4", info());
             Assert.Single(route.TrainInfoCache);
+
+            // 始発駅で列車情報を設定しない経路では、戻ったときにキャッシュが空になる
+            route = TestData.CreateRoute();
+            route.Stations[0].Stopping.TrainTypeRef = -1;
+            route.Stations[0].Stopping.DestinationRef = -1;
+            route.Stations[2].Arriving.DestinationRef = 1;
+            model = TestData.CreateModel(route);
+            Forward(model, 5); // Stopping 駅2
+            Assert.Equal("/駅3", info());
+            model.PrevRoutine(); // Arriving 駅2
+            model.PrevRoutine(); // Running 駅2
+            Assert.Equal("/", info());
+            Assert.Empty(route.TrainInfoCache);
         }
 
         [Fact]
@@ -273,11 +286,29 @@ namespace PelveDor.NextStation.Tests
         }
 
         [Fact]
+        public void AStationWithoutAPlatformListHasNoPlatform()
+        {
+            var line = TestData.CreateLine(5);
+            line.Stations[0].Platforms = null;
+            line.Stations[2].Platforms.Add(new PlatformInfo());
+            var model = TestData.CreateModel(TestData.CreateData(TestData.CreateRoute(), line));
+
+            Assert.Null(model.StationInfo.Platform);
+            Forward(model, 2); // 駅2 へ走行中
+            Assert.Same(line.Stations[2].Platforms[0], model.StationInfo.Platform);
+        }
+
+        [Fact]
         public void TheAreaRoutinesCycleOnEachTickAndTheRoutineEndsAfterItsDuration()
         {
             var route = TestData.CreateRoute(duration: 7);
-            var model = TestData.CreateModel(route);
+            var data = TestData.CreateData(route);
+            data.RoutineDefinition.OptionalAreaRoutines[0].Steps[1].Page = 1;
+            var model = TestData.CreateModel(data);
             var update = typeof(NextStationModel).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance);
+            // IsJapanese の変更通知は、新しい言語を読める状態で届く
+            var isJapaneseNotified = new List<bool>();
+            model.MainArea.PropertyChanged += (s, e) => { if (e.PropertyName == "IsJapanese") isJapaneseNotified.Add(model.MainArea.IsJapanese); };
             var languages = new List<Language> { model.MainArea.Language };
             var modes = new List<OptionalAreaMode> { model.OptionalAreaLeft.Mode };
             for (int i = 0; i < 6; i++)
@@ -289,11 +320,20 @@ namespace PelveDor.NextStation.Tests
 
             Assert.Equal(new[] { Language.Kanji, Language.Kanji, Language.Hiragana, Language.Hiragana, Language.English, Language.English, Language.Kanji }, languages);
             Assert.Equal(new[] { OptionalAreaMode.DetailedRouteMap, OptionalAreaMode.DetailedRouteMap, OptionalAreaMode.DetailedRouteMap, OptionalAreaMode.Door, OptionalAreaMode.Door, OptionalAreaMode.Door, OptionalAreaMode.DetailedRouteMap }, modes);
+            Assert.Equal(new[] { false, true }, isJapaneseNotified);
             Assert.Equal(TrainState.Stopping, model.TrainInfo.TrainState);
 
             // 実行時間 7 回を過ぎると次の表示定義 (発車直後) に移る
             update.Invoke(model, null);
             Assert.Equal(TrainState.Departing, model.TrainInfo.TrainState);
+
+            // 表示定義が替わると、副表示エリアは最初のステップのモードとページに戻る
+            for (int i = 0; i < 3; i++) update.Invoke(model, null);
+            Assert.Equal(OptionalAreaMode.Door, model.OptionalAreaLeft.Mode);
+            Assert.Equal(1, model.OptionalAreaLeft.Page);
+            model.NextRoutine();
+            Assert.Equal(OptionalAreaMode.DetailedRouteMap, model.OptionalAreaLeft.Mode);
+            Assert.Equal(0, model.OptionalAreaLeft.Page);
         }
 
         [Fact]
