@@ -85,9 +85,6 @@ namespace PelveDor.NextStation.Model
 				{
 					foreach (var file in files)
 					{
-						// ファイルの先頭ノードが認識できなければ無視
-						if (CanDeserializeFile(file) == false)
-							continue;
 						// Files are read as UTF-8. A file whose root element is not recognized is
 						// skipped without a message, while a malformed file gets a dialog and
 						// loading continues.
@@ -95,6 +92,9 @@ namespace PelveDor.NextStation.Model
 						{
 							try
 							{
+								// ファイルの先頭ノードが認識できなければ無視
+								if (CanDeserializeFile(file) == false)
+									continue;
 								// ファイルから読み込み
 								var r = (ExecutionData)xmlSerializer.Deserialize(reader);
 								// The source path is recorded so SaveRoute writes back to the same
@@ -122,21 +122,21 @@ namespace PelveDor.NextStation.Model
 		{
 			if (File.Exists(path))
 			{
-				if (CanDeserializeFile(path))
+				using (var reader = new StreamReader(path, new UTF8Encoding(false)))
 				{
-					using (var reader = new StreamReader(path, new UTF8Encoding(false)))
+					try
 					{
-						try
-						{
-							// ファイルから読み込み
-							var r = (ExecutionData)xmlSerializer.Deserialize(reader);
-							r.FileInfo.TrainSettingFile = path;
-							return r;
-						}
-						catch   // failed to load
-						{
-							MessageBox.Show("行路設定ファイルの読み込みに失敗しました。形式が不適切です。\n" + path, "読み込みエラー", MessageBoxButton.OK, MessageBoxImage.Hand);
-						}
+						// ファイルの先頭ノードが認識できなければ無視
+						if (CanDeserializeFile(path) == false)
+							return null;
+						// ファイルから読み込み
+						var r = (ExecutionData)xmlSerializer.Deserialize(reader);
+						r.FileInfo.TrainSettingFile = path;
+						return r;
+					}
+					catch   // failed to load
+					{
+						MessageBox.Show("行路設定ファイルの読み込みに失敗しました。形式が不適切です。\n" + path, "読み込みエラー", MessageBoxButton.OK, MessageBoxImage.Hand);
 					}
 				}
 			}

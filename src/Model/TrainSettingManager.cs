@@ -41,9 +41,9 @@ namespace PelveDor.NextStation.Model
 				// Subdirectories are searched too, so files nested anywhere under the directory
 				// are listed.
 				foreach (string path in Directory.GetFiles(Settings.Default.TrainSettingsDirectory, "*.xml", SearchOption.AllDirectories)) {
-					// A file that fails to load adds null, so the collection can hold null
-					// entries.
-					TrainSettings.Add(LoadTrainSetting(path));
+					// A file that fails to load is left out of the list.
+					var data = LoadTrainSetting(path);
+					if (data != null) TrainSettings.Add(data);
 				}
 			} else {
 				// When the directory is missing and the user declines, it is not created and the
@@ -58,11 +58,13 @@ namespace PelveDor.NextStation.Model
 
 		internal ExecutionData LoadTrainSetting(string path)
 		{
-			// The XmlTextReader opened for the CanDeserialize probe is never disposed, so the file
-			// handle stays open until finalization.
-			if (File.Exists(path) && xmlSerializer.CanDeserialize(new XmlTextReader(path))) {
+			// The CanDeserialize probe runs inside the try, so a malformed file gets the message
+			// instead of throwing; a file whose root element is not a train setting is skipped.
+			if (File.Exists(path)) {
+				using (XmlTextReader probe = new XmlTextReader(path))
 				using (StreamReader stream = new StreamReader(path, new UTF8Encoding(false))) {
 					try {
+						if (!xmlSerializer.CanDeserialize(probe)) return null;
 						ExecutionData data = (ExecutionData)xmlSerializer.Deserialize(stream);
 						// The source path is recorded on the loaded data after deserialization.
 						data.FileInfo.TrainSettingFile = path;
