@@ -47,22 +47,17 @@ public class NumericUpDown : Control
     private const int MaxValue = 100;
 
     /// <summary>
-    /// Static fields shared by every instance and replaced each time a control is constructed.
+    /// Static fields shared by every instance, created once with their class bindings.
     /// </summary>
     private static RoutedCommand _increaseCommand;
 
     private static RoutedCommand _decreaseCommand;
 
-    public NumericUpDown()
-    {
-        // Runs once per instance, so a new command object and another class binding are registered
-        // for each control created.
-        InitializeCommands();
-    }
-
     static NumericUpDown()
     {
         DefaultStyleKeyProperty.OverrideMetadata(typeof(NumericUpDown), new FrameworkPropertyMetadata(typeof(NumericUpDown)));
+        // Class bindings apply to every instance, so the commands are registered once.
+        InitializeCommands();
     }
 
     public bool IsMax
