@@ -148,8 +148,11 @@ namespace PelveDor.NextStation.ViewModel {
 				window.ViewModel.IsInitialized = true;
 				window.Show();
 				window.ViewModel.Start();
-				// Single requires exactly one container in Models to hold this model.
-				this.Models.Single(c => c.Model == window.ViewModel.Model).IsViewModelCreated = true;
+				// After the setting was edited and saved to the same file, its container holds a new
+				// model, so no container is flagged.
+				var container = this.Models.SingleOrDefault(c => c.Model == window.ViewModel.Model);
+				if (container != null)
+					container.IsViewModelCreated = true;
 			}
 		}
 
