@@ -75,13 +75,9 @@ namespace PelveDor.NextStation
             fileDialog.Filter = "XML ファイル(.xml)|*.xml|すべてのファイル(*.*)|*.*";
             if (fileDialog.ShowDialog() == true)
             {
-                // This relies on BaseDirectory ending in a separator; without it, the last folder
-                // would count as a file name and drop out of the relative path.
-                Uri myCurrentDir = new Uri(AppDomain.CurrentDomain.BaseDirectory, UriKind.Absolute);
-                Uri target = new Uri(fileDialog.FileName, UriKind.Absolute);
-                // The path is stored relative to the application folder, with separators turned
-                // back into backslashes.
-                ViewModel.FileInfo.DeviceSettingFile = myCurrentDir.MakeRelativeUri(target).ToString().Replace('/', '\\');
+                // The view model stores the path relative to the application folder, or as an
+                // absolute local path outside it.
+                ViewModel.DeviceSettingFile = fileDialog.FileName;
             }
         }
 
@@ -104,8 +100,11 @@ namespace PelveDor.NextStation
             {
                 Uri myCurrentDir = new Uri(AppDomain.CurrentDomain.BaseDirectory, UriKind.Absolute);
                 Uri target = new Uri(fileDialog.FileName, UriKind.Absolute);
-                // TrainSettingFile must be set before SaveFile so the save goes to the chosen path.
-                ViewModel.FileInfo.TrainSettingFile = myCurrentDir.MakeRelativeUri(target).ToString().Replace('/', '\\');
+                // TrainSettingFile must be set before SaveFile so the save goes to the chosen path:
+                // relative to the application folder, or an absolute local path outside it.
+                ViewModel.FileInfo.TrainSettingFile = myCurrentDir.IsBaseOf(target)
+                    ? Uri.UnescapeDataString(myCurrentDir.MakeRelativeUri(target).ToString()).Replace('/', '\\')
+                    : target.LocalPath;
                 ViewModel.SaveFile();
                 DialogResult = true;
             }

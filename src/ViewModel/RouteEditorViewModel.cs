@@ -286,18 +286,18 @@ namespace PelveDor.NextStation.ViewModel
 			/// <summary>
 			/// The parameter is an index into the list without its placeholder. The last valid
 			/// index is Count - 2. For example, with Count 4 (placeholder plus 3 items), indexes 0
-			/// to 2 are allowed.
+			/// to 2 are allowed; -1 (nothing selected) is not.
 			/// </summary>
 			public override bool CanExecute(object parameter)
 			{
 				var index = (int)parameter;
-				return owner != null && list != null && list.Count > 1 && index < list.Count - 1;
+				return owner != null && list != null && index >= 0 && list.Count > 1 && index < list.Count - 1;
 			}
 
 			public override void Execute(object parameter)
 			{
 				var index = (int)parameter;
-				if (owner != null && list != null && list.Count > 1 && index < list.Count - 1)
+				if (owner != null && list != null && index >= 0 && list.Count > 1 && index < list.Count - 1)
 				{
 					// Adding 1 skips the placeholder at position 0. Index 0 removes the first real
 					// item.

@@ -234,7 +234,7 @@ namespace PelveDor.NextStation.ViewModel
             {
                 string path = data.FileInfo.DeviceSettingFile;
                 path = Path.IsPathRooted(path)
-                    ? path : Uri.UnescapeDataString(new Uri(basePath, path).AbsolutePath);
+                    ? path : Path.Combine(basePath.LocalPath, path);
                 return Path.GetFullPath(path).ToLower();
             }
             set
@@ -242,9 +242,10 @@ namespace PelveDor.NextStation.ViewModel
                 Uri uri = new Uri(Path.GetFullPath(value), UriKind.Absolute);
                 // Paths under the executable directory are stored relative to it with platform
                 // separators, for example "Devices/a.xml" becomes "Devices\a.xml". Other paths
-                // stay absolute.
-                string path =  Uri.UnescapeDataString((basePath.IsBaseOf(uri) ? basePath.MakeRelativeUri(uri) : uri).ToString())
-                    .Replace('/', Path.DirectorySeparatorChar);
+                // stay absolute local paths.
+                string path = basePath.IsBaseOf(uri)
+                    ? Uri.UnescapeDataString(basePath.MakeRelativeUri(uri).ToString()).Replace('/', Path.DirectorySeparatorChar)
+                    : uri.LocalPath;
 
 
                 // This compares against the stored form, not the getter's normalized form.
@@ -325,19 +326,20 @@ namespace PelveDor.NextStation.ViewModel
 
             public override bool CanExecute(object parameter)
             {
-                // The parameter must be a boxed int; any other type throws.
+                // The parameter must be a boxed int; any other type throws. -1 means nothing is
+                // selected.
                 int index = (int)parameter;
-                return owner != null && list != null 
+                return owner != null && list != null && index >= 0
 					&& list.Count > 1 && index < list.Count - 1; //最後の要素は削除しない
             }
 
             public override void Execute(object parameter)
             {
                 int index = (int)parameter;
-                if (owner != null && list != null
+                if (owner != null && list != null && index >= 0
                     && list.Count > 1 && index < list.Count - 1) { //最後の要素は削除しない
-                    // Removes the element after the given index. An index of -1 therefore removes
-                    // index 0.
+                    // Removes the element after the given index, so index 0 removes the first
+                    // entry after the placeholder.
                     list.RemoveAt(index + 1);
                 }
             }
@@ -453,7 +455,8 @@ namespace PelveDor.NextStation.ViewModel
             public override bool CanExecute(object parameter)
             {
                 int stationIndex = owner.SelectedIndex.StationList;
-                return owner.Line != null && stationIndex >= 0 && stationIndex < owner.Line.Stations.Count;
+                // A route position must be selected too, since the station is inserted before it.
+                return owner.Line != null && stationIndex >= 0 && stationIndex < owner.Line.Stations.Count && owner.SelectedIndex.Route >= 0;
             }
 
             public override void Execute(object parameter)
@@ -461,7 +464,7 @@ namespace PelveDor.NextStation.ViewModel
                 if (owner != null && owner.Route != null) {
                     int stationIndex = owner.SelectedIndex.StationList;
                     int routeIndex = owner.SelectedIndex.Route;
-                    if (stationIndex >= 0 && stationIndex < owner.Line.Stations.Count) {
+                    if (stationIndex >= 0 && stationIndex < owner.Line.Stations.Count && routeIndex >= 0) {
                         RouteElement re = new RouteElement();
                         re.Ref = (ushort)stationIndex;
                         re.StationInfo = owner.Line.Stations[stationIndex];
@@ -471,7 +474,6 @@ namespace PelveDor.NextStation.ViewModel
                         re.Departing = new RoutineInfo() { Duration = 6 };
                         re.Omissions = new ObservableCollection<Omission>();
 
-                        // The Insert call throws if the route index is outside 0 to Count.
                         owner.Route.Stations.Insert(routeIndex, re);
                         owner.DeleteStationRefCommand.RaiseCanExecuteChanged();
                     }
