@@ -171,9 +171,9 @@ namespace PelveDor.NextStation.ViewModel {
 			var setting = !createNew && this.SelectedModel != null ? this.trainSettingManager.LoadTrainSetting(this.SelectedModel.Model.Data.FileInfo.TrainSettingFile) : null;
 			if (setting != null) {
 				// Device setting titles are cached by lower-cased full path, and only for files
-				// that exist.
-				if (!TrainSettingEditorViewModel.DeviceSettings.ContainsKey(System.IO.Path.GetFullPath(setting.FileInfo.DeviceSettingFile).ToLower()) &&
-					System.IO.File.Exists(setting.FileInfo.DeviceSettingFile)) {
+				// that exist (a setting saved without a device setting file has none).
+				if (System.IO.File.Exists(setting.FileInfo.DeviceSettingFile) &&
+					!TrainSettingEditorViewModel.DeviceSettings.ContainsKey(System.IO.Path.GetFullPath(setting.FileInfo.DeviceSettingFile).ToLower())) {
 					TrainSettingEditorViewModel.DeviceSettings.Add(System.IO.Path.GetFullPath(setting.FileInfo.DeviceSettingFile).ToLower(), FileLoader.LoadDeviceSetting(setting.FileInfo.DeviceSettingFile).Title);
 				}
 				// Failures here are ignored, so the editor still opens with whatever data did
