@@ -22,8 +22,7 @@ namespace PelveDor.NextStation.Data
                 StreamReader reader = new StreamReader(filePath, new UTF8Encoding(false));
                 try
                 {
-                    var dsf = (DeviceSetting)s.Deserialize(reader);
-                    return dsf;
+                    return (DeviceSetting)s.Deserialize(reader);
                 }
                 catch (InvalidOperationException e)
                 {
@@ -51,8 +50,7 @@ namespace PelveDor.NextStation.Data
                 {
                     // Uses as, so a root element deserializing to another type would yield null
                     // rather than throw.
-                    var line = serializer.Deserialize(reader) as Line;
-                    return line;
+                    return serializer.Deserialize(reader) as Line;
                 }
                 catch (InvalidOperationException ioe)
                 {
@@ -81,8 +79,7 @@ namespace PelveDor.NextStation.Data
                     XamlReader loader = new XamlReader();
                     // LoadAsync may keep reading the stream after returning, while the finally
                     // block closes it straight away.
-                    var result = loader.LoadAsync(fs) as System.Windows.ResourceDictionary;
-                    return result;
+                    return loader.LoadAsync(fs) as System.Windows.ResourceDictionary;
                 }
                 catch (XamlParseException xe)
                 {
