@@ -450,7 +450,7 @@ namespace PelveDor.NextStation.Model
             // Example: with MaxLength 8 and 12 stations ahead, only the first 8 are shown.
             if (newMapSource.Count() > Data.DeviceSetting.DetailedRouteMap.MaxLength)
             {
-                newMap = newMapSource.Take((int)Data.DeviceSetting.DetailedRouteMap.MaxLength).Select(r => detailedRouteMapManager.LineInfo[r.Ref]).ToList();
+                newMap = newMapSource.Take(Data.DeviceSetting.DetailedRouteMap.MaxLength).Select(r => detailedRouteMapManager.LineInfo[r.Ref]).ToList();
             }
             else
             {
@@ -465,7 +465,7 @@ namespace PelveDor.NextStation.Model
                         // Pads the map with stations already passed so that it reaches MaxLength.
                         // Example: MaxLength 8 with 5 stations ahead takes the last 3 of
                         // StationsBehind.
-                        newMap = Route.StationsBehind.Skip(Route.StationsBehind.Count - ((int)Data.DeviceSetting.DetailedRouteMap.MaxLength - Route.StationsAhead.Count)).Concat(Route.StationsAhead).Select(r => detailedRouteMapManager.LineInfo[r.Ref]).ToList();
+                        newMap = Route.StationsBehind.Skip(Route.StationsBehind.Count - (Data.DeviceSetting.DetailedRouteMap.MaxLength - Route.StationsAhead.Count)).Concat(Route.StationsAhead).Select(r => detailedRouteMapManager.LineInfo[r.Ref]).ToList();
                     }
                 }
                 else

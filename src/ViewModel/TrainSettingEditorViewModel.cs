@@ -90,7 +90,7 @@ namespace PelveDor.NextStation.ViewModel
 				// Links each stop to its station; stops whose Ref is beyond the line's station
 				// count are left unlinked.
 				foreach (RouteElement re in data.Route.Stations.Where(e => e.Ref < data.Line.Stations.Count)) {
-					re.StationInfo = data.Line.Stations[(int)re.Ref];
+					re.StationInfo = data.Line.Stations[re.Ref];
 				}
 			}
             this.data = data;
