@@ -280,7 +280,7 @@ namespace PelveDor.NextStation.Model
 
         private void InitializeDetailedRouteMap()
         {
-            // LineInfoからDetailedRouyteMapManager.LineInfoを作る
+            // LineInfoからDetailedRouteMapManager.LineInfoを作る
             detailedRouteMapManager.LineInfo = LineInfo.Select(s => new DetailedRouteMapElement() { StationInfo = s, StationName = MultiLanguageText.Copy(s), LineColorIndex = Data.DeviceSetting.ColorDefinition.LineColorDefinition.GetColorIndex(s.BranchDefinitionRef) }).ToList();
 
             // エイリアス処理をする
@@ -1026,7 +1026,7 @@ namespace PelveDor.NextStation.Model
         /// <summary>
         /// ネクスト表示を切り替えます。
         /// </summary>
-        internal void Reverce()
+        internal void Reverse()
         {
         }
         #endregion
