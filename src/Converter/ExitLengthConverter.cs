@@ -18,42 +18,42 @@ namespace PelveDor.NextStation.Converter
 		public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture) 
 		{
 			double[] param = parameter as double[];
-			byte p = (byte)values[0];
-			ExitEndPos st = (ExitEndPos)values[1];
-			ExitEndPos ed = (ExitEndPos)values[2];
+			byte length = (byte)values[0];
+			ExitEndPos startPos = (ExitEndPos)values[1];
+			ExitEndPos endPos = (ExitEndPos)values[2];
 			double width = param[0];
-			double eral = param[1];
-			double eroff = 0;
-			double stoff = 0;
-			switch (ed)
+			double arrowLength = param[1];
+			double endOffset = 0;
+			double startOffset = 0;
+			switch (endPos)
 			{
 				case ExitEndPos.Back:
-					eroff = width - eral;
+					endOffset = width - arrowLength;
 					break;
 				case ExitEndPos.Center:
-					eroff = width / 2 - eral / 2;
+					endOffset = width / 2 - arrowLength / 2;
 					break;
 				case ExitEndPos.Border:
-					// Border end adds half an arrow length, since eroff starts at zero and goes
-					// negative.
-					eroff -= eral / 2;
+					// Border end adds half an arrow length, since endOffset starts at zero and
+					// goes negative.
+					endOffset -= arrowLength / 2;
 					break;
 			}
-			switch (st)
+			switch (startPos)
 			{
 				case ExitEndPos.Front:
-					stoff = width - eral ;
+					startOffset = width - arrowLength ;
 					break;
 				case ExitEndPos.Center:
-					stoff = width / 2 - eral / 2;
+					startOffset = width / 2 - arrowLength / 2;
 					break;
 				case ExitEndPos.Border:
-					stoff = width - eral / 2;
+					startOffset = width - arrowLength / 2;
 					break;
 			}
-			// Full span is p car widths minus both trims. Example: width 100, eral 20, p 3, end
-			// Back, start Front gives 300 - 80 - 80 = 140.
-			return p * width - eroff - stoff;
+			// Full span is length car widths minus both trims. Example: width 100,
+			// arrowLength 20, length 3, end Back, start Front gives 300 - 80 - 80 = 140.
+			return length * width - endOffset - startOffset;
 		}
 		public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) { return null; }
 

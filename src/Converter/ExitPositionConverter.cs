@@ -22,7 +22,7 @@ namespace PelveDor.NextStation.Converter
 
         /// <summary>
         /// Expects exactly two ExitEndPos values, front then back, and returns a Thickness with
-        /// left = r and right = l. Wrong count or type gives a zero Thickness.
+        /// left = frontOffset and right = backOffset. Wrong count or type gives a zero Thickness.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -33,21 +33,21 @@ namespace PelveDor.NextStation.Converter
                 var front = (ExitEndPos)values[0];
                 var back = (ExitEndPos)values[1];
 
-                double l = 0, r = 0;
+                double backOffset = 0, frontOffset = 0;
                 // Example with CarWidth 40 and PlatformObjectWidth 10: back Center gives 15, Back
                 // gives 30, Border gives -5. Other values keep 0.
                 switch (back)
                 {
                     case ExitEndPos.Center:
-                        l = (CarWidth / 2) - (this.PlatformObjectWidth / 2);
+                        backOffset = (CarWidth / 2) - (this.PlatformObjectWidth / 2);
                         break;
 
                     case ExitEndPos.Back:
-                        l = CarWidth - PlatformObjectWidth;
+                        backOffset = CarWidth - PlatformObjectWidth;
                         break;
 
                     case ExitEndPos.Border:
-                        l -= PlatformObjectWidth / 2;
+                        backOffset -= PlatformObjectWidth / 2;
                         break;
                 }
 
@@ -56,19 +56,19 @@ namespace PelveDor.NextStation.Converter
                 switch (front)
                 {
                     case ExitEndPos.Center:
-                        r = (CarWidth / 2) - (this.PlatformObjectWidth / 2);
+                        frontOffset = (CarWidth / 2) - (this.PlatformObjectWidth / 2);
                         break;
 
                     case ExitEndPos.Front:
-                        r = CarWidth - PlatformObjectWidth;
+                        frontOffset = CarWidth - PlatformObjectWidth;
                         break;
 
                     case ExitEndPos.Border:
-                        r = CarWidth - PlatformObjectWidth / 2;
+                        frontOffset = CarWidth - PlatformObjectWidth / 2;
                         break;
                 }
 
-                return new Thickness(r, 0, l, 0);
+                return new Thickness(frontOffset, 0, backOffset, 0);
             }
 
             return default(Thickness);
