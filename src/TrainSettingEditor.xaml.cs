@@ -98,12 +98,12 @@ namespace PelveDor.NextStation
             fileDialog.Filter = "XML ファイル(.xml)|*.xml|すべてのファイル(*.*)|*.*";
             if (fileDialog.ShowDialog() == true)
             {
-                Uri myCurrentDir = new Uri(AppDomain.CurrentDomain.BaseDirectory, UriKind.Absolute);
+                Uri baseDirectory = new Uri(AppDomain.CurrentDomain.BaseDirectory, UriKind.Absolute);
                 Uri target = new Uri(fileDialog.FileName, UriKind.Absolute);
                 // TrainSettingFile must be set before SaveFile so the save goes to the chosen path:
                 // relative to the application folder, or an absolute local path outside it.
-                ViewModel.FileInfo.TrainSettingFile = myCurrentDir.IsBaseOf(target)
-                    ? Uri.UnescapeDataString(myCurrentDir.MakeRelativeUri(target).ToString()).Replace('/', '\\')
+                ViewModel.FileInfo.TrainSettingFile = baseDirectory.IsBaseOf(target)
+                    ? Uri.UnescapeDataString(baseDirectory.MakeRelativeUri(target).ToString()).Replace('/', '\\')
                     : target.LocalPath;
                 ViewModel.SaveFile();
                 DialogResult = true;
