@@ -28,21 +28,21 @@ namespace PelveDor.NextStation.Data
         {
             // Declared as null first so the lambda can call itself for nested groups.
             Action<TransferDisplayGroup, Transfer> setTransferLineGroup = null;
-            setTransferLineGroup = (ldg, t) =>
+            setTransferLineGroup = (group, transfer) =>
             {
                 // The station has no Transfer element.
-                if (t == null) return;   // TransferElementが省略されている
-                if (ldg.Groups.Count == 0)
+                if (transfer == null) return;   // TransferElementが省略されている
+                if (group.Groups.Count == 0)
                 {
-                    foreach (var l in ldg.Lines.Where(ln => ln.Ref < t.Lines.Count))
+                    foreach (var l in group.Lines.Where(ln => ln.Ref < transfer.Lines.Count))
                     {
-                        l.LineInfo = TransferLine.Copy(t.Lines[l.Ref]);
+                        l.LineInfo = TransferLine.Copy(transfer.Lines[l.Ref]);
                         l.LineInfo.ApplyAlias(l.Alias);
                     }
                 }
                 else
                 {
-                    foreach (TransferDisplayGroup x in ldg.Groups) setTransferLineGroup(x, t);
+                    foreach (TransferDisplayGroup x in group.Groups) setTransferLineGroup(x, transfer);
                 }
             };
 
@@ -72,16 +72,16 @@ namespace PelveDor.NextStation.Data
         {
             // Branch indexes are assigned by list order and stored in a byte, so they repeat after
             // 256 branches.
-            byte c = 0;
+            byte branchIndex = 0;
             foreach (BranchDefinition b in BranchDefinitions)
             {
                 // An end outside the station list is a data error and stops loading, unlike the
                 // skipped refs above.
                 if (b.UpstreamEnd >= Stations.Count || b.DownstreamEnd >= Stations.Count)
                     throw new Exception("UpstreamEnd属性およびDownstreamEnd属性は、駅リストの範囲内の値である必要があります。");
-                b.Index = c;
-                b.LineColorIndex = colorDefinition.LineColorDefinition.GetColorIndex(c);
-                c++;
+                b.Index = branchIndex;
+                b.LineColorIndex = colorDefinition.LineColorDefinition.GetColorIndex(branchIndex);
+                branchIndex++;
                 // A branch leaves its upstream end going downstream, so it is added as a
                 // downstream branch of that station, and the other way round at the other end.
                 Stations[b.UpstreamEnd].DownstreamBranches.Add(b);
