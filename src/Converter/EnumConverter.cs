@@ -18,11 +18,11 @@ namespace PelveDor.NextStation.Converter
         /// The value must be defined in the target enum and unbox as int. Otherwise the boxed int 0
         /// is returned.
         /// </summary>
-        public object ConvertBack(object value, Type targetTypes, object parameter, CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (Enum.IsDefined(targetTypes, value))
+            if (Enum.IsDefined(targetType, value))
             {
-                return Enum.ToObject(targetTypes, (int) value);
+                return Enum.ToObject(targetType, (int) value);
             }
             return 0;
         }

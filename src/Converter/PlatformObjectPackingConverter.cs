@@ -47,7 +47,7 @@ namespace PelveDor.NextStation.Converter
 
             return result;
         }
-        public object ConvertBack(object value, Type targetTypes, object parameter, CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return default(object);
         }

@@ -14,9 +14,9 @@ namespace PelveDor.NextStation.Converter
             return Reverse(value, targetType);
         }
 
-        public object ConvertBack(object value, Type targetTypes, object parameter, CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return Reverse(value, targetTypes);
+            return Reverse(value, targetType);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace PelveDor.NextStation.Converter
             return "左側";
         }
 
-        public object ConvertBack(object value, Type targetTypes, object parameter, CultureInfo culture)
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             return ((value as string) == "左側") ? Side.Left : Side.Right;
         }
