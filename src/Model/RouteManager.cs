@@ -62,9 +62,9 @@ namespace PelveDor.NextStation.Model
 
 		internal void CreateNewRoute()
 		{
-			var t = new ExecutionData();
-			Routes.Add(t);
-			SelectedData = t;
+			var data = new ExecutionData();
+			Routes.Add(data);
+			SelectedData = data;
 		}
 
 		/// <summary>
@@ -96,12 +96,12 @@ namespace PelveDor.NextStation.Model
 								if (CanDeserializeFile(file) == false)
 									continue;
 								// ファイルから読み込み
-								var r = (ExecutionData)xmlSerializer.Deserialize(reader);
+								var data = (ExecutionData)xmlSerializer.Deserialize(reader);
 								// The source path is recorded so SaveRoute writes back to the same
 								// file.
-								r.FileInfo.TrainSettingFile = file;
+								data.FileInfo.TrainSettingFile = file;
 								// データベースに追加
-								Routes.Add(r);
+								Routes.Add(data);
 							}
 							catch   // failed to load
 							{
@@ -130,9 +130,9 @@ namespace PelveDor.NextStation.Model
 						if (CanDeserializeFile(path) == false)
 							return null;
 						// ファイルから読み込み
-						var r = (ExecutionData)xmlSerializer.Deserialize(reader);
-						r.FileInfo.TrainSettingFile = path;
-						return r;
+						var data = (ExecutionData)xmlSerializer.Deserialize(reader);
+						data.FileInfo.TrainSettingFile = path;
+						return data;
 					}
 					catch   // failed to load
 					{
